@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Filmagem.Model.BLL.Interface;
+using Filmagem.Model.BLL.Utils;
+
+namespace Filmagem.Model.BLL
+{
+    /// <summary>
+    /// Each instance listens for connections and answers each one with a snapshot of its camera as
+    /// base64 text.
+    /// </summary>
+    class CapturaPanoramicaBLL : Processo
+    {
+        private readonly byte[] BufferDeLeitura;
+        private readonly int Camera;
+        public CapturaPanoramicaBLL(int camera)
+        {
+            Camera = camera;
+            BufferDeLeitura = new byte[1024];
+        }
+
+        public override void Executar()
+        {
+            var listener = AbrirSocket();
+            ExecutaLoop(() =>
+            {
+                ManipularSocket(listener);
+            });
+        }
+
+        public Socket AbrirSocket()
+        {
+            var ip = IPAddress.Parse(AppSettingsUtil.ObterConfiguracao("Socket"));
+            // The port is always 11000. The address comes from the "Socket" setting and must parse
+            // as an IP.
+            IPEndPoint localEndPoint = new IPEndPoint(ip, 11000);
+
+            Socket listener = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+            listener.Bind(localEndPoint);
+            // Up to 10 pending connections wait in the queue.
+            listener.Listen(10);
+            return listener;
+        }
+
+        private void ManipularSocket(Socket listener)
+        {
+            try
+            {
+                var socket = OuvirPortaIP(listener);
+                // The request content is not interpreted. Every connection gets one image and is
+                // then closed.
+                if (socket != null) ResponderPortaIP(socket, CapturarImagem());
+            }
+            catch (Exception ex)
+            {
+                // Errors are logged on a separate task so the accept loop carries on.
+                Task.Run(async () => await RegistrarErro(ex.Message));
+            }
+        }
+
+        private void ResponderPortaIP(Socket handler, string base64)
+        {
+            // Base64 output is pure ASCII, so this encoding loses nothing.
+            byte[] msg = Encoding.ASCII.GetBytes(base64);
+            handler.Send(msg);
+            handler.Shutdown(SocketShutdown.Both);
+            handler.Close();
+        }
+
+        private Socket OuvirPortaIP(Socket listener)
+        {
+            Socket handler = listener.Accept();
+            byte[] bytes = BufferDeLeitura;
+            // A single receive of up to 1024 bytes blocks until the client sends or closes. The
+            // text read is discarded.
+            int bytesRec = handler.Receive(bytes);
+            var data = Encoding.ASCII.GetString(bytes, 0, bytesRec);
+            return handler;
+        }
+
+        private string CapturarImagem()
+        {
+            // Each camera has its own file, such as captura0.jpg in the working directory, so
+            // cameras do not overwrite each other's capture.
+            string pathLinux = Path.Combine(Path.GetFullPath("./"), "captura" + Camera + ".jpg");
+
+            return new FFMPEGBLL().ObterBase64(AppSettingsUtil.ObterConfiguracao("Camera" + Camera + "-HD"), pathLinux);
+        }
+
+        private async Task RegistrarErro(string erro)
+        {
+            new ObterStatusErro().RegistrarErro(erro);
+        }
+    }
+}

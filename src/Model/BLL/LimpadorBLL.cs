@@ -1,0 +1,107 @@
+using Filmagem.Model.BLL.Interface;
+using Filmagem.Model.BLL.Utils;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace Filmagem.Model.BLL
+{
+    /// <summary>
+    /// Near midnight it kills ffmpeg processes and deletes footage folders older than three months.
+    /// </summary>
+    public class LimpadorBLL : Processo
+    {
+        /// <summary>
+        /// Kills every process named ffmpeg on the machine, not only the ones this program started.
+        /// </summary>
+        public void LimparInstanciasFFMPEG()
+        {
+            //Pegar todos os processos do ffmpeg
+            Process[] instanciasFFMPEG = Process.GetProcessesByName("ffmpeg");
+
+            foreach (var instancia in instanciasFFMPEG)
+            {
+                instancia.Kill();
+            }
+        }
+
+        private void BuscarVideosExpirados()
+        {
+            // Each subfolder of ./output/video, resolved against the working directory, is treated
+            // as holding year\MM folders.
+            string[] videos = Directory.GetDirectories("./output/video");
+
+            foreach (var caminho in videos)
+            {
+                var dataExclusao = DateTime.Now;
+                dataExclusao = dataExclusao.AddMonths(-3);
+                // Deletes MargemDeExclusaoDeArquivos months, stepping back from three months ago.
+                // Example: a value of 2 run in June deletes March and February.
+                for (int i = 0; i < Convert.ToInt32(AppSettingsUtil.ObterConfiguracao("MargemDeExclusaoDeArquivos")); i++)
+                {
+                    DeletarDiretorio(caminho, dataExclusao.AddMonths(-i));
+                }
+            }
+        }
+
+        private void DeletarDiretorio(string caminho, DateTime dataExclusao)
+        {
+            if (Directory.Exists(ObterCaminho(caminho, dataExclusao)))
+                Directory.Delete(ObterCaminho(caminho, dataExclusao), true);
+        }
+
+        private string ObterCaminho(string caminho, DateTime dataExclusao)
+        {
+            string mes = dataExclusao.Month.ToString();
+            // Month is zero-padded: March becomes "03".
+            if (dataExclusao.Month < 10)
+                mes = "0" + mes;
+
+            return Path.Combine(caminho, dataExclusao.Year.ToString(), mes);
+        }
+
+        public override void Executar()
+        {
+            // Waits 10 s before the first check.
+            Thread.Sleep(10000);
+            ExecutaLoop(() =>
+            {
+                try
+                {
+                    ExecutarValidacoesDeTempo();
+                }
+                catch (Exception ex)
+                {
+                    ExibirErro(ex);
+                }
+            });
+        }
+
+        private void ExecutarValidacoesDeTempo()
+        {
+            // Cleanup runs only between 00:00 and 00:15. The 30-minute sleep afterwards keeps it
+            // from running twice in that window.
+            if (DateTime.Now.Hour == 0 && (DateTime.Now.Minute <= 15))
+            {
+                ExecutarAcoesDeLimpeza();
+                Thread.Sleep(FilmagemConst.DelayDe30min);
+            }
+            Thread.Sleep(FilmagemConst.DelayDe1min);
+        }
+
+        private void ExecutarAcoesDeLimpeza()
+        {
+            LimparInstanciasFFMPEG();
+            BuscarVideosExpirados();
+        }
+
+        private void ExibirErro(Exception ex)
+        {
+            TrayIconBLL.Notificar("Erro," + ex.Message);
+            new ObterStatusErro().RegistrarErro(ex.Message);
+            // After an error the thread sleeps 24 hours before checking again.
+            Thread.Sleep(FilmagemConst.DelayDe24horas);
+        }
+    }
+}
