@@ -1,7 +1,6 @@
 using Filmagem.Model.BLL;
 using Filmagem.Model.BLL.Interface;
 using Filmagem.Model.BLL.Utils;
-using Filmagem.Model.DAO;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
