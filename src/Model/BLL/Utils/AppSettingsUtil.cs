@@ -14,7 +14,7 @@ namespace Filmagem.Model.BLL.Utils
             if (File.Exists(ObterCaminhoDoConfig()) == false)
             {
                 Configuration config = OpenExeConfiguration(ConfigurationUserLevel.None);
-                config.SaveAs(ObterCaminhoDoConfig());
+                config.SaveAs(ObterCaminhoDoConfig(), ConfigurationSaveMode.Full);
                 config.Save(ConfigurationSaveMode.Full);
                 RefreshSection("appSettings");
                 return true;
