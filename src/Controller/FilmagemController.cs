@@ -31,6 +31,7 @@ namespace Filmagem.Controller
                 {
                     await new LimpadorBLL().Iniciar();
                 });
+                new FilmagemBLL().IniciarCamerasPanoramicas();
                 // Recording starts on this thread. The sleep loop then keeps Executar from
                 // returning.
                 new FilmagemBLL().IniciarCamerasDeGravacao();

@@ -53,26 +53,26 @@ namespace Filmagem.Model.BLL
             int enviados = 0;
             int falhas = 0;
             string resultadoUtimoEnvio = "";
-            RealizarEnvioDosArquivosSelecionados(arquivosVideoDTO, ref enviados, ref falhas, resultadoUtimoEnvio);
+            RealizarEnvioDosArquivosSelecionados(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUtimoEnvio);
             RegistraroErroDeEnvio(falhas, resultadoUtimoEnvio);
         }
 
-        private void RealizarEnvioDosArquivosSelecionados(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, string resultadoUtimoEnvio)
+        private void RealizarEnvioDosArquivosSelecionados(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, ref string resultadoUtimoEnvio)
         {
             // The three-failure cap is shared by all clips, not counted per clip. A failed clip is
             // retried because enviados does not advance.
             while (enviados < arquivosVideoDTO.videosParaEnvio.Count && falhas < 3)
             {
-                RealizarTentivaDeEnvio(arquivosVideoDTO, ref enviados, ref falhas, resultadoUtimoEnvio);
+                RealizarTentivaDeEnvio(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUtimoEnvio);
             }
         }
 
-        private void RealizarTentivaDeEnvio(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, string resultadoUtimoEnvio)
+        private void RealizarTentivaDeEnvio(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, ref string resultadoUtimoEnvio)
         {
             // Id is the clip's position in the list, so a retry resends the same Id.
             EnvioVideoDTO arquivoParaEnvio = ObterArquivoParaEnvio(arquivosVideoDTO, enviados);
 
-            if (TentarEnviarVideo(JsonConvert.SerializeObject(arquivoParaEnvio), resultadoUtimoEnvio))
+            if (TentarEnviarVideo(JsonConvert.SerializeObject(arquivoParaEnvio), ref resultadoUtimoEnvio))
                 enviados++;
             else
                 falhas++;
@@ -96,7 +96,7 @@ namespace Filmagem.Model.BLL
             new ObterStatusErro().RegistrarErro(resultadoEnvio);
         }
 
-        public bool TentarEnviarVideo(string arquivoParaEnvio, string resultadoUltimoEnvio)
+        public bool TentarEnviarVideo(string arquivoParaEnvio, ref string resultadoUltimoEnvio)
         {
             resultadoUltimoEnvio = new FilmagemSAL().WSPost(AppSettingsUtil.ObterConfiguracao("UrlEnviar"), arquivoParaEnvio, AppSettingsUtil.ObterConfiguracao("UrlHost"));
             return AnalisarRetornoEnvio(resultadoUltimoEnvio);

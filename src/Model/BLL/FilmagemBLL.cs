@@ -26,9 +26,11 @@ namespace Filmagem.Model.BLL
 			while (camerasAtivas > 0)
 			{
 				camerasAtivas--;
+				// Copy the value so each task records its own camera, whenever it runs.
+				int gravacao = camerasAtivas;
 				Task.Run(async () =>
 				{
-					await new GravacaoBLL(camerasAtivas).Iniciar();
+					await new GravacaoBLL(gravacao).Iniciar();
 				});
 				// Cameras are started from the highest index down, one second apart.
 				Thread.Sleep(1000);

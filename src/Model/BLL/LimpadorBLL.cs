@@ -28,9 +28,9 @@ namespace Filmagem.Model.BLL
 
         private void BuscarVideosExpirados()
         {
-            // Each subfolder of ./output/video, resolved against the working directory, is treated
-            // as holding year\MM folders.
-            string[] videos = Directory.GetDirectories("./output/video");
+            // Each camera folder that recording writes under Program Files\filmagem\output\video is
+            // treated as holding year\month folders.
+            string[] videos = Directory.GetDirectories(Utils.Utils.ObterCaminho(""));
 
             foreach (var caminho in videos)
             {
@@ -53,12 +53,8 @@ namespace Filmagem.Model.BLL
 
         private string ObterCaminho(string caminho, DateTime dataExclusao)
         {
-            string mes = dataExclusao.Month.ToString();
-            // Month is zero-padded: March becomes "03".
-            if (dataExclusao.Month < 10)
-                mes = "0" + mes;
-
-            return Path.Combine(caminho, dataExclusao.Year.ToString(), mes);
+            // Month is not padded, as recording names it: March is "3".
+            return Path.Combine(caminho, dataExclusao.Year.ToString(), dataExclusao.Month.ToString());
         }
 
         public override void Executar()

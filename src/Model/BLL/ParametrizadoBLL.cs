@@ -58,7 +58,7 @@ namespace Filmagem.Model.BLL
             for (int idCamera = 0; idCamera < dadosBasicos.KitCamera.Camera.Count; idCamera++)
                 EscreverCamerasNoConfig(appSettingsUtil,idCamera
                     , Convert.ToString(dadosBasicos.KitCamera.Camera[idCamera].EnderecoIp)
-                    ,"");
+                    , Convert.ToString(dadosBasicos.KitCamera.Camera[idCamera].StreamHD));
 
             LimparIPCamerasNaoUsadas(appSettingsUtil);
         }
