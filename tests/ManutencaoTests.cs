@@ -42,6 +42,8 @@ namespace Filmagem.Tests
             TrayIconBLL.Notificar("Aviso de teste");
             Assert.True(TrayIconBLL.Icon.Visible);
             Assert.Equal("Aviso de teste", TrayIconBLL.Icon.BalloonTipText);
+            // Hidden again, so that Mono's finalizer of the icon has no balloon to close at exit.
+            TrayIconBLL.Icon.Visible = false;
 
             Apoio.Configurar("MeuIP", "estacao-teste");
             new ObterStatusErro().RegistrarErro("Falha de teste");
