@@ -12,7 +12,10 @@ namespace Filmagem.Tests
         [Fact]
         public void RelogioEhRessincronizado()
         {
+            File.Delete("w32tm.log");
             new RelogioBLL().AjustarRelogio();
+            // The w32tm stand-in notes each request it accepts: only "/resync /force".
+            Assert.Single(File.ReadAllLines("w32tm.log"));
         }
 
         [Fact]
