@@ -71,10 +71,14 @@ namespace Filmagem.Tests
             Executar(pasta, programa =>
             {
                 Assert.True(Apoio.Aguardar(() => Ler(Path.Combine(pasta, "filmagem", "Filmagem.exe.config")).Contains("rtsp://127.0.0.1:8554/cam0hd"), 30));
-                string base64 = null;
-                Assert.True(Apoio.Aguardar(() => (base64 = PedirImagem()) != null, 30));
-                using (var imagem = Image.FromStream(new MemoryStream(Convert.FromBase64String(base64))))
-                    Assert.Equal(new Size(1600, 1024), imagem.Size);
+                // Each camera of the kit on its own port.
+                foreach (var porta in new[] { 11000, 11001 })
+                {
+                    string base64 = null;
+                    Assert.True(Apoio.Aguardar(() => (base64 = PedirImagem(porta)) != null, 30));
+                    using (var imagem = Image.FromStream(new MemoryStream(Convert.FromBase64String(base64))))
+                        Assert.Equal(new Size(1600, 1024), imagem.Size);
+                }
 
                 var segunda = Iniciar(pasta);
                 Assert.True(segunda.WaitForExit(30000));
@@ -116,11 +120,12 @@ namespace Filmagem.Tests
             });
         }
 
-        private static string PedirImagem()
+        /// <summary>Null while nothing listens; a connection left open fails after 20 s.</summary>
+        internal static string PedirImagem(int porta)
         {
             try
             {
-                using (var cliente = new TcpClient("127.0.0.1", 11000))
+                using (var cliente = new TcpClient("127.0.0.1", porta) { ReceiveTimeout = 20000 })
                 using (var leitor = new StreamReader(cliente.GetStream()))
                 {
                     cliente.GetStream().Write(new byte[] { (byte)'\n' }, 0, 1);

@@ -35,9 +35,9 @@ namespace Filmagem.Model.BLL
         public Socket AbrirSocket()
         {
             var ip = IPAddress.Parse(AppSettingsUtil.ObterConfiguracao("Socket"));
-            // The port is always 11000. The address comes from the "Socket" setting and must parse
-            // as an IP.
-            IPEndPoint localEndPoint = new IPEndPoint(ip, 11000);
+            // Each camera has its own port, 11000 plus its number: camera 0 on 11000, camera 1 on
+            // 11001. The address comes from the "Socket" setting and must parse as an IP.
+            IPEndPoint localEndPoint = new IPEndPoint(ip, 11000 + Camera);
 
             Socket listener = new Socket(ip.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             listener.Bind(localEndPoint);
@@ -50,10 +50,10 @@ namespace Filmagem.Model.BLL
         {
             try
             {
-                var socket = OuvirPortaIP(listener);
                 // The request content is not interpreted. Every connection gets one image and is
-                // then closed.
-                if (socket != null) ResponderPortaIP(socket, CapturarImagem());
+                // then closed, also when the capture or the send fails.
+                using (var socket = OuvirPortaIP(listener))
+                    if (socket != null) ResponderPortaIP(socket, CapturarImagem());
             }
             catch (Exception ex)
             {
@@ -75,10 +75,18 @@ namespace Filmagem.Model.BLL
         {
             Socket handler = listener.Accept();
             byte[] bytes = BufferDeLeitura;
-            // A single receive of up to 1024 bytes blocks until the client sends or closes. The
-            // text read is discarded.
-            int bytesRec = handler.Receive(bytes);
-            var data = Encoding.ASCII.GetString(bytes, 0, bytesRec);
+            try
+            {
+                // A single receive of up to 1024 bytes blocks until the client sends or closes.
+                // The text read is discarded.
+                int bytesRec = handler.Receive(bytes);
+                var data = Encoding.ASCII.GetString(bytes, 0, bytesRec);
+            }
+            catch
+            {
+                handler.Close();
+                throw;
+            }
             return handler;
         }
 
