@@ -50,6 +50,15 @@ namespace Filmagem.Tests
         }
 
         [Fact]
+        public async Task JanelaSemClipesSoRegistraOsMinutosQueFaltam()
+        {
+            var antes = Apoio.Erros().Length;
+            var data = new DateTime(2022, 11, 12, 13, 0, 0);
+            await new EnviarVideoBLL(new VideoVistoriaDTO { CodVideo = 45, Camera = 3, DataInicial = data, DataFinal = data }).Iniciar();
+            Assert.All(Apoio.Erros().Substring(antes).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries), linha => Assert.Contains("Video Inválido", linha));
+        }
+
+        [Fact]
         public void TresEnviosSemRespostaParamERegistramOErro()
         {
             var erros = EnviarComFalha("http://127.0.0.1:9/video/enviar", 43);
@@ -60,10 +69,11 @@ namespace Filmagem.Tests
         [Fact]
         public void FalhaRespondidaPeloServicoEhARegistrada()
         {
-            // The release URL answers every send with a "Falha" naming the clips it lacks.
+            // The release URL answers every send with a "Falha" naming the clips it lacks; after the
+            // three failures the upload is not released.
             var erros = EnviarComFalha("http://127.0.0.1:8090/video/processar", 44);
             Assert.DoesNotContain("WS de Arquivos não Respondeu", erros);
-            Assert.Equal(2, erros.Split('\n').Count(linha => linha.Contains("Falha: vistoria 44 sem os vídeos 0")));
+            Assert.Equal(1, erros.Split('\n').Count(linha => linha.Contains("Falha: vistoria 44 sem os vídeos 0")));
         }
     }
 }

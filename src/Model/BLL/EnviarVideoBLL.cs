@@ -30,17 +30,17 @@ namespace Filmagem.Model.BLL
             arquivosVideoDTO.videosParaEnvio = new ValidadorDeVideos().ListarVideosValidos(VideoSolicitado, arquivosVideoDTO);
 
             // The release must run before LimparArquivosDTO, because it reads videosParaEnvio and
-            // that method sets it to null.
-            TentarEnviarTodosOsVideos(arquivosVideoDTO);
-            LiberarVideoParaProcessamento(arquivosVideoDTO);
+            // that method sets it to null. It is sent only once every clip is sent, so an empty
+            // selection or an upload stopped by failures is not processed.
+            if (TentarEnviarTodosOsVideos(arquivosVideoDTO))
+                LiberarVideoParaProcessamento(arquivosVideoDTO);
             LimparArquivosDTO(arquivosVideoDTO);
             ForcarGarbageCollector();
         }
 
         private void LiberarVideoParaProcessamento(ArquivosVideoDTO arquivosVideoDTO)
         {
-            // The release request reuses the descriptor of the last clip (index Count - 1). An
-            // empty list makes the index -1 and the lookup throws.
+            // The release request reuses the descriptor of the last clip (index Count - 1).
             string arquivoParaEnvio = JsonConvert.SerializeObject(ObterArquivoParaEnvio(arquivosVideoDTO, (arquivosVideoDTO.videosParaEnvio.Count - 1)));
             string resultadoProcessado = new FilmagemSAL().WSPost(AppSettingsUtil.ObterConfiguracao("UrlProcessar"), arquivoParaEnvio, AppSettingsUtil.ObterConfiguracao("UrlHost"));
 
@@ -48,13 +48,14 @@ namespace Filmagem.Model.BLL
                 new ObterStatusErro().RegistrarErro(resultadoProcessado);
         }
 
-        private void TentarEnviarTodosOsVideos(ArquivosVideoDTO arquivosVideoDTO)
+        private bool TentarEnviarTodosOsVideos(ArquivosVideoDTO arquivosVideoDTO)
         {
             int enviados = 0;
             int falhas = 0;
             string resultadoUtimoEnvio = "";
             RealizarEnvioDosArquivosSelecionados(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUtimoEnvio);
             RegistraroErroDeEnvio(falhas, resultadoUtimoEnvio);
+            return enviados > 0 && enviados == arquivosVideoDTO.videosParaEnvio.Count;
         }
 
         private void RealizarEnvioDosArquivosSelecionados(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, ref string resultadoUtimoEnvio)
