@@ -27,8 +27,8 @@ namespace Filmagem.Model.BLL
             // same path.
             string outputFileName = fileName.Replace("_temp", "");
 
-            // Any ffmpeg process running for at least one minute is killed first, and that
-            // includes recordings.
+            // Any ffmpeg process running for at least LimiteDeTempoParaExecucao minutes is killed
+            // first. A recording takes 60 s plus up to 20 s to connect, so it is left to finish.
             FecharTodasIntanciasFFMPEG();
 
             Executar(PopularPosProcessamento(fileName, outputFileName, tarja));
@@ -151,10 +151,20 @@ namespace Filmagem.Model.BLL
 
             foreach (var instancia in instanciasFFMPEG)
             {
-                TimeSpan tempoExecucao = DateTime.Now - instancia.StartTime;
+                using (instancia)
+                {
+                    try
+                    {
+                        TimeSpan tempoExecucao = DateTime.Now - instancia.StartTime;
 
-                if (tempoExecucao >= TimeSpan.FromMinutes(1))
-                    instancia.Kill();
+                        if (tempoExecucao >= TimeSpan.FromMinutes(FilmagemConst.LimiteDeTempoParaExecucao))
+                            instancia.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // It exited after it was listed.
+                    }
+                }
             }
         }
 
@@ -266,7 +276,8 @@ namespace Filmagem.Model.BLL
 
         private void DefinirFrameRate(StringBuilder stringBuilder)
         {
-            stringBuilder.Append(" -filter:v fps=");
+            // An output option, so the -vf that follows does not replace it as -filter:v fps would.
+            stringBuilder.Append(" -r ");
             stringBuilder.Append(AppSettingsUtil.ObterConfiguracao("TaxaDeQuadros"));
         }
 
