@@ -22,7 +22,14 @@ namespace Filmagem.Model.BLL
 
             foreach (var instancia in instanciasFFMPEG)
             {
-                instancia.Kill();
+                try
+                {
+                    instancia.Kill();
+                }
+                catch (InvalidOperationException)
+                {
+                    // It exited after it was listed.
+                }
             }
         }
 

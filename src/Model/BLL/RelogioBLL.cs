@@ -11,10 +11,12 @@ namespace Filmagem.Model.BLL
     {
         public void AjustarRelogio()
         {
-            Process process = new Process();
-            process.StartInfo = PopularProcesso();
-            process.Start();
-            process.WaitForExit();
+            using (Process process = new Process())
+            {
+                process.StartInfo = PopularProcesso();
+                process.Start();
+                process.WaitForExit();
+            }
             // Pauses 30 s after each resync so passes do not run back to back.
             Thread.Sleep(30000);
         }

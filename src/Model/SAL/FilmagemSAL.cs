@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using RestSharp;
 using System.IO;
 using System.Net;
+using System.Text;
 
 namespace Filmagem.Model.SAL
 {
@@ -21,7 +22,7 @@ namespace Filmagem.Model.SAL
       if (!string.IsNullOrEmpty(urlHost))
         request.AddHeader("Host", urlHost);
       request.AddHeader("Accept-Encoding", "gzip, deflate, br");
-      request.AddHeader("Content-Length", body.Length.ToString());
+      request.AddHeader("Content-Length", Encoding.UTF8.GetByteCount(body).ToString());
       request.AddHeader("Connection", "keep-alive");
       request.AddJsonBody(body);
       // The read/write timeout is 60 seconds, set on both the request and the client.

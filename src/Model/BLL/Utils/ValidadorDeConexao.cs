@@ -45,13 +45,20 @@ namespace Filmagem.Model.BLL.Utils
         }
 
         /// <summary>
-        /// Any status other than IPStatus.Success, a timeout included, counts as unreachable. Send
-        /// blocks for up to Timeout.
+        /// Any status other than IPStatus.Success, a timeout or a name that does not resolve
+        /// included, counts as unreachable. Send blocks for up to Timeout.
         /// </summary>
         public bool TestarConexaoIP(string url)
         {
             this.Options.DontFragment = true;
-            return PingSender.Send(url, Timeout, this.Buffer, this.Options).Status == IPStatus.Success;
+            try
+            {
+                return PingSender.Send(url, Timeout, this.Buffer, this.Options).Status == IPStatus.Success;
+            }
+            catch (PingException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -111,8 +111,8 @@ namespace Filmagem.Model.BLL.Utils
         private float CalcularPrecisao(int sucesso, int erro)
         {
             int total = sucesso + erro;
-            // This is the percentage of minutes found: 45 of 60 gives 75.
-            return (float)sucesso / (float)total * 100;
+            // This is the percentage of minutes found: 45 of 60 gives 75. No minute asked gives 0.
+            return total == 0 ? 0 : (float)sucesso / (float)total * 100;
         }
     }
 }
