@@ -12,7 +12,7 @@ namespace Filmagem.Tests
         public async Task CapturaQueFalhaFechaAConexao()
         {
             Apoio.Configurar("Camera3-HD", "rtsp://127.0.0.1:8554/inexistente");
-            File.Delete("captura3.jpg");
+            File.WriteAllText("captura3.jpg", "captura anterior");
             var captura = new CapturaPanoramicaBLL(3);
             using (var listener = captura.AbrirSocket())
             {

@@ -45,6 +45,8 @@ namespace Filmagem.Model.BLL
         /// <returns></returns>
         public string ObterBase64(string fileName, string outputFileName)
         {
+            // An earlier capture is removed first, so a failed one is not answered with it.
+            File.Delete(outputFileName);
             Executar(PopularCaptura(fileName, outputFileName));
             return ConverterImagemParaBase64(outputFileName);
         }
