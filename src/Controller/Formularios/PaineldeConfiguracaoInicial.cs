@@ -166,14 +166,14 @@ namespace Filmagem.Controller.Formularios
         #region DROPDOWN KIT EVENTOS
         public void dropDownKitCamera_SelectedIndexChanged(object sender, System.EventArgs e)
         {
-            var dropdwon = (ComboBox)sender;
+            var dropdown = (ComboBox)sender;
 
-            if (DeselecionarDropdown(dropdwon))
+            if (DeselecionarDropdown(dropdown))
                 return;
 
             // Matched by name against the kits loaded for the current company. With duplicate
             // names the first wins.
-            DadosBasicos.KitCamera = ListaKitCamera.FirstOrDefault(kitCamera => kitCamera.Nome == (string)dropdwon.SelectedItem);
+            DadosBasicos.KitCamera = ListaKitCamera.FirstOrDefault(kitCamera => kitCamera.Nome == (string)dropdown.SelectedItem);
             AtivarBotaoConfirmar();
         }
         #endregion

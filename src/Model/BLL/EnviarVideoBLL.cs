@@ -21,7 +21,7 @@ namespace Filmagem.Model.BLL
             // The margin is applied before any clip is listed, so it widens the selection. The
             // passed DTO itself is changed. Example: MargemDeTempo 2 turns 10:00–10:05 into
             // 09:58–10:07.
-            VideoSolicitado = AjustarMargeDeGravacao(videoVistoriaDTO);
+            VideoSolicitado = AjustarMargemDeGravacao(videoVistoriaDTO);
         }
 
         public override void Executar()
@@ -52,38 +52,38 @@ namespace Filmagem.Model.BLL
         {
             int enviados = 0;
             int falhas = 0;
-            string resultadoUtimoEnvio = "";
-            RealizarEnvioDosArquivosSelecionados(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUtimoEnvio);
-            RegistraroErroDeEnvio(falhas, resultadoUtimoEnvio);
+            string resultadoUltimoEnvio = "";
+            RealizarEnvioDosArquivosSelecionados(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUltimoEnvio);
+            RegistraroErroDeEnvio(falhas, resultadoUltimoEnvio);
             return enviados > 0 && enviados == arquivosVideoDTO.videosParaEnvio.Count;
         }
 
-        private void RealizarEnvioDosArquivosSelecionados(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, ref string resultadoUtimoEnvio)
+        private void RealizarEnvioDosArquivosSelecionados(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, ref string resultadoUltimoEnvio)
         {
             // The three-failure cap is shared by all clips, not counted per clip. A failed clip is
             // retried because enviados does not advance.
             while (enviados < arquivosVideoDTO.videosParaEnvio.Count && falhas < 3)
             {
-                RealizarTentivaDeEnvio(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUtimoEnvio);
+                RealizarTentativaDeEnvio(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUltimoEnvio);
             }
         }
 
-        private void RealizarTentivaDeEnvio(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, ref string resultadoUtimoEnvio)
+        private void RealizarTentativaDeEnvio(ArquivosVideoDTO arquivosVideoDTO, ref int enviados, ref int falhas, ref string resultadoUltimoEnvio)
         {
             // Id is the clip's position in the list, so a retry resends the same Id.
             EnvioVideoDTO arquivoParaEnvio = ObterArquivoParaEnvio(arquivosVideoDTO, enviados);
 
-            if (TentarEnviarVideo(JsonConvert.SerializeObject(arquivoParaEnvio), ref resultadoUtimoEnvio))
+            if (TentarEnviarVideo(JsonConvert.SerializeObject(arquivoParaEnvio), ref resultadoUltimoEnvio))
                 enviados++;
             else
                 falhas++;
         }
 
-        private void RegistraroErroDeEnvio(int falhas, string resultadoUtimoEnvio)
+        private void RegistraroErroDeEnvio(int falhas, string resultadoUltimoEnvio)
         {
             // An error is reported only when the loop stopped on the failure cap.
             if (falhas >= 3)
-                RegistrarErroDeEnvio(resultadoUtimoEnvio);
+                RegistrarErroDeEnvio(resultadoUltimoEnvio);
         }
 
         private void RegistrarErroDeEnvio(string resultadoEnvio)
@@ -131,7 +131,7 @@ namespace Filmagem.Model.BLL
             return arquivoParaEnvio;
         }
 
-        private VideoVistoriaDTO AjustarMargeDeGravacao(VideoVistoriaDTO videoVistoriaDTO)
+        private VideoVistoriaDTO AjustarMargemDeGravacao(VideoVistoriaDTO videoVistoriaDTO)
         {
             // MargemDeTempo is in minutes. A non-numeric value makes Convert.ToInt32 throw inside
             // the constructor.

@@ -29,7 +29,7 @@ namespace Filmagem.Model.BLL
 
             // Any ffmpeg process running for at least LimiteDeTempoParaExecucao minutes is killed
             // first. A recording takes 60 s plus up to 20 s to connect, so it is left to finish.
-            FecharTodasIntanciasFFMPEG();
+            FecharTodasInstanciasFFMPEG();
 
             Executar(PopularPosProcessamento(fileName, outputFileName, tarja));
 
@@ -79,8 +79,8 @@ namespace Filmagem.Model.BLL
         protected string ConverterImagemParaBase64(string caminho)
         {
             //Convertendo a imagem do diretório para base64
-            byte[] arrayDeByts = File.ReadAllBytes(caminho);
-            string imageStringBase64 = Convert.ToBase64String(arrayDeByts);
+            byte[] arrayDeBytes = File.ReadAllBytes(caminho);
+            string imageStringBase64 = Convert.ToBase64String(arrayDeBytes);
             return imageStringBase64;
         }
 
@@ -147,7 +147,7 @@ namespace Filmagem.Model.BLL
             FecharFiltroComposto(stringBuilder);
         }
 
-        private void FecharTodasIntanciasFFMPEG()
+        private void FecharTodasInstanciasFFMPEG()
         {
             Process[] instanciasFFMPEG = Process.GetProcessesByName("ffmpeg");
 
@@ -192,9 +192,9 @@ namespace Filmagem.Model.BLL
         /// <summary>
         /// The value must be in microseconds.
         /// </summary>
-        private void DefinirTimeoutDeConexao(StringBuilder stringBuilder, int MicroSegundosDeTimeOut)
+        private void DefinirTimeoutDeConexao(StringBuilder stringBuilder, int microSegundosDeTimeOut)
         {
-            stringBuilder.Append(" -stimeout " + MicroSegundosDeTimeOut.ToString());
+            stringBuilder.Append(" -stimeout " + microSegundosDeTimeOut.ToString());
         }
 
         private void DefinirTempoDeGravacao(StringBuilder stringBuilder, int segundosDeGravacao)

@@ -35,14 +35,14 @@ namespace Filmagem.Model.BLL
             }
         }
 
-        public void ObterErro(Process oepnCV)
+        public void ObterErro(Process openCV)
         {
             string line = string.Empty;
 
             // Only the last stdout line is kept, so an error counts only if it is the final line.
             // No output leaves the line empty and registers nothing.
-            while (!oepnCV.StandardOutput.EndOfStream)
-                line = oepnCV.StandardOutput.ReadLine();
+            while (!openCV.StandardOutput.EndOfStream)
+                line = openCV.StandardOutput.ReadLine();
 
             if (line.Contains("Erro:"))
             {

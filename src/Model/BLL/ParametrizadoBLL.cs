@@ -16,11 +16,11 @@ namespace Filmagem.Model.BLL
     {
         public override void Executar()
         {
-            EmpresaDominioDTO dadosBasicos = ObterDadoBasicos();
+            EmpresaDominioDTO dadosBasicos = ObterDadosBasicos();
             AtualizarSettings(dadosBasicos);
         }
 
-        private EmpresaDominioDTO ObterDadoBasicos()
+        private EmpresaDominioDTO ObterDadosBasicos()
         {
             var requisicaoWS = new EmpresaKitDominioDTO()
             {

@@ -28,7 +28,7 @@ namespace Filmagem.Model.BLL.Utils
         {
             double livre = 0, total = 0;
             ObterInformacoesDiscoRigido(ref livre, ref total);
-            VerficiarEspacoEmDisco(livre, total);
+            VerificarEspacoEmDisco(livre, total);
 
             return PopularStatus(DataUltimoVideo, livre, total);
         }
@@ -69,7 +69,7 @@ namespace Filmagem.Model.BLL.Utils
             }
         }
 
-        void VerficiarEspacoEmDisco(double livre, double total)
+        void VerificarEspacoEmDisco(double livre, double total)
         {
             // This is the percentage used, e.g. 50 free of 500 gives 90 and triggers the alert.
             // When total is 0, 0/0 is NaN and Convert.ToInt32 throws OverflowException.

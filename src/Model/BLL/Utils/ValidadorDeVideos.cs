@@ -55,8 +55,8 @@ namespace Filmagem.Model.BLL.Utils
         {
             // Only the minute is zero-padded. For camera 2 at month 3, day 5, 9:07, the path ends
             // "Cam2\<year>\3\5\9\07.mp4".
-            var ArquivoNome = "Cam"+camera+"\\"+dataVideo.Year+"\\"+dataVideo.Month+"\\"+dataVideo.Day+"\\"+dataVideo.Hour+"\\"+ObtemMinuto(dataVideo.Minute)+".mp4";
-            return Utils.ObterCaminho(ArquivoNome);
+            var arquivoNome = "Cam"+camera+"\\"+dataVideo.Year+"\\"+dataVideo.Month+"\\"+dataVideo.Day+"\\"+dataVideo.Hour+"\\"+ObtemMinuto(dataVideo.Minute)+".mp4";
+            return Utils.ObterCaminho(arquivoNome);
         }
 
         private string TestarVideo(string caminho)
