@@ -113,7 +113,6 @@ namespace Filmagem.Controller.Formularios
         #endregion
 
         #region BOTAO CONFIRMAR
-        public void AtivarBotaoCofirmar() => btnConfirmar.Visible = true;
         public void DesativarBotaoConfirmar() => btnConfirmar.Visible = false;
         public void AtivarBotaoConfirmar() => btnConfirmar.Visible = true;
         #endregion

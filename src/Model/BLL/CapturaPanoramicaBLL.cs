@@ -94,9 +94,9 @@ namespace Filmagem.Model.BLL
         {
             // Each camera has its own file, such as captura0.jpg in the working directory, so
             // cameras do not overwrite each other's capture.
-            string pathLinux = Path.Combine(Path.GetFullPath("./"), "captura" + Camera + ".jpg");
+            string caminhoDaCaptura = Path.Combine(Path.GetFullPath("./"), "captura" + Camera + ".jpg");
 
-            return new FFMPEGBLL().ObterBase64(AppSettingsUtil.ObterConfiguracao("Camera" + Camera + "-HD"), pathLinux);
+            return new FFMPEGBLL().ObterBase64(AppSettingsUtil.ObterConfiguracao("Camera" + Camera + "-HD"), caminhoDaCaptura);
         }
 
         private async Task RegistrarErro(string erro)

@@ -30,12 +30,12 @@ namespace Filmagem.Model.BLL
             // An empty reply or a 404 page waits 67 seconds. The 404 path has already waited 180
             // seconds, 247 seconds in all.
             if (!string.IsNullOrEmpty(retornoWS) && !VerificarErro(retornoWS))
-                NewMethod(retornoWS);
+                EnviarVideoSolicitado(retornoWS);
             else
                 Thread.Sleep(67000);//Hardcode
         }
 
-        private static void NewMethod(string retornoWS)
+        private static void EnviarVideoSolicitado(string retornoWS)
         {
             // Any other non-empty reply is deserialized here, including WSPost error text, which
             // throws if it is not JSON.

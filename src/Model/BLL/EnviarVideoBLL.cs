@@ -54,7 +54,7 @@ namespace Filmagem.Model.BLL
             int falhas = 0;
             string resultadoUltimoEnvio = "";
             RealizarEnvioDosArquivosSelecionados(arquivosVideoDTO, ref enviados, ref falhas, ref resultadoUltimoEnvio);
-            RegistraroErroDeEnvio(falhas, resultadoUltimoEnvio);
+            VerificarLimiteDeFalhas(falhas, resultadoUltimoEnvio);
             return enviados > 0 && enviados == arquivosVideoDTO.videosParaEnvio.Count;
         }
 
@@ -79,7 +79,7 @@ namespace Filmagem.Model.BLL
                 falhas++;
         }
 
-        private void RegistraroErroDeEnvio(int falhas, string resultadoUltimoEnvio)
+        private void VerificarLimiteDeFalhas(int falhas, string resultadoUltimoEnvio)
         {
             // An error is reported only when the loop stopped on the failure cap.
             if (falhas >= 3)

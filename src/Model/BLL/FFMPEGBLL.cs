@@ -92,7 +92,7 @@ namespace Filmagem.Model.BLL
             // -stimeout takes microseconds: 20 × 1,000,000 = 20,000,000, which is 20 s.
             DefinirTimeoutDeConexao(stringBuilder, FilmagemConst.SegundoEmMicrosegundos * 20);
             // -re reads the input at its native frame rate.
-            DefinirRealTimeEnviroment(stringBuilder);
+            DefinirLeituraEmTempoReal(stringBuilder);
             // The source comes from the setting "Camera{n}-LD", for example "Camera2-LD".
             DefinirFonte(stringBuilder, AppSettingsUtil.ObterConfiguracao("Camera" + camera.ToString() + "-LD"));//InputFileName
             // Audio is dropped by -an.
@@ -212,7 +212,7 @@ namespace Filmagem.Model.BLL
             stringBuilder.Append(" -acodec copy -an");
         }
 
-        private void DefinirRealTimeEnviroment(StringBuilder stringBuilder)
+        private void DefinirLeituraEmTempoReal(StringBuilder stringBuilder)
         {
             stringBuilder.Append(" -re");
         }
@@ -254,11 +254,11 @@ namespace Filmagem.Model.BLL
 
         private void DefinirResolucao(StringBuilder stringBuilder, bool captura = false)
         {
-            System.Drawing.Size resolucao = ValidarResolucaoDoVideo(captura);
+            System.Drawing.Size resolucao = ObterResolucaoDoVideo(captura);
             AplicarAjusteDeResolucao(stringBuilder, resolucao);
         }
 
-        private System.Drawing.Size ValidarResolucaoDoVideo(bool captura)
+        private System.Drawing.Size ObterResolucaoDoVideo(bool captura)
         {
             return new System.Drawing.Size
             {

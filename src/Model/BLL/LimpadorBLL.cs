@@ -33,13 +33,13 @@ namespace Filmagem.Model.BLL
             }
         }
 
-        private void BuscarVideosExpirados()
+        private void ExcluirVideosExpirados()
         {
             // Each camera folder that recording writes under Program Files\filmagem\output\video is
             // treated as holding year\month folders.
-            string[] videos = Directory.GetDirectories(Utils.Utils.ObterCaminho(""));
+            string[] cameras = Directory.GetDirectories(Utils.Utils.ObterCaminho(""));
 
-            foreach (var caminho in videos)
+            foreach (var caminho in cameras)
             {
                 var dataExclusao = DateTime.Now;
                 dataExclusao = dataExclusao.AddMonths(-3);
@@ -96,7 +96,7 @@ namespace Filmagem.Model.BLL
         private void ExecutarAcoesDeLimpeza()
         {
             LimparInstanciasFFMPEG();
-            BuscarVideosExpirados();
+            ExcluirVideosExpirados();
         }
 
         private void ExibirErro(Exception ex)
