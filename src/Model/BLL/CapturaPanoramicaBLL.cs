@@ -74,13 +74,11 @@ namespace Filmagem.Model.BLL
         private Socket OuvirPortaIP(Socket listener)
         {
             Socket handler = listener.Accept();
-            byte[] bytes = BufferDeLeitura;
             try
             {
                 // A single receive of up to 1024 bytes blocks until the client sends or closes.
                 // The text read is discarded.
-                int bytesRec = handler.Receive(bytes);
-                var data = Encoding.ASCII.GetString(bytes, 0, bytesRec);
+                handler.Receive(BufferDeLeitura);
             }
             catch
             {

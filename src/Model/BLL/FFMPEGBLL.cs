@@ -79,9 +79,7 @@ namespace Filmagem.Model.BLL
         protected string ConverterImagemParaBase64(string caminho)
         {
             //Convertendo a imagem do diretório para base64
-            byte[] arrayDeBytes = File.ReadAllBytes(caminho);
-            string imageStringBase64 = Convert.ToBase64String(arrayDeBytes);
-            return imageStringBase64;
+            return Convert.ToBase64String(File.ReadAllBytes(caminho));
         }
 
         public string PopularGravacao(string outputFileName, int camera)

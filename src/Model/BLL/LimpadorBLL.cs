@@ -41,8 +41,7 @@ namespace Filmagem.Model.BLL
 
             foreach (var caminho in cameras)
             {
-                var dataExclusao = DateTime.Now;
-                dataExclusao = dataExclusao.AddMonths(-3);
+                var dataExclusao = DateTime.Now.AddMonths(-3);
                 // Deletes MargemDeExclusaoDeArquivos months, stepping back from three months ago.
                 // Example: a value of 2 run in June deletes March and February.
                 for (int i = 0; i < Convert.ToInt32(AppSettingsUtil.ObterConfiguracao("MargemDeExclusaoDeArquivos")); i++)

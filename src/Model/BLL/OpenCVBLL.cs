@@ -17,8 +17,7 @@ namespace Filmagem.Model.BLL
     {
         public void ExecutarGravacao(string outputFileName, int camera)
         {
-            var argumentos = PopularGravacao(outputFileName, camera);
-            Executar(argumentos);
+            Executar(PopularGravacao(outputFileName, camera));
         }
 
         public void Executar(string argumentos)

@@ -57,8 +57,8 @@ namespace Filmagem.Model.BLL
 
             for (int idCamera = 0; idCamera < dadosBasicos.KitCamera.Camera.Count; idCamera++)
                 EscreverCamerasNoConfig(appSettingsUtil,idCamera
-                    , Convert.ToString(dadosBasicos.KitCamera.Camera[idCamera].EnderecoIp)
-                    , Convert.ToString(dadosBasicos.KitCamera.Camera[idCamera].StreamHD));
+                    , dadosBasicos.KitCamera.Camera[idCamera].EnderecoIp
+                    , dadosBasicos.KitCamera.Camera[idCamera].StreamHD);
 
             LimparIPCamerasNaoUsadas(appSettingsUtil);
         }

@@ -65,8 +65,7 @@ namespace Filmagem.Model.SAL
         // were the body.
         using (WebResponse resposta = ExecutarGET(requisicao))
         {
-          string retorno = ObterResposta(resposta);
-          return retorno;
+          return ObterResposta(resposta);
         }
       }
       catch (System.Exception ex)
@@ -79,7 +78,7 @@ namespace Filmagem.Model.SAL
     {
       Stream dataStream = resposta.GetResponseStream();
       StreamReader reader = new StreamReader(dataStream);
-      string responseFromServer = reader.ReadToEnd().ToString();
+      string responseFromServer = reader.ReadToEnd();
       reader.Close();
       dataStream.Close();
       return responseFromServer;
@@ -87,10 +86,9 @@ namespace Filmagem.Model.SAL
 
     private WebResponse ExecutarGET(string requisicao)
     {
-      HttpWebRequest request = (HttpWebRequest)WebRequest.CreateHttp(requisicao);
+      HttpWebRequest request = WebRequest.CreateHttp(requisicao);
       request.Method = "GET";
-      WebResponse resposta = request.GetResponse();
-      return resposta;
+      return request.GetResponse();
     }
   }
 }

@@ -67,8 +67,7 @@ namespace Filmagem.Model.BLL.Utils
         /// </summary>
         public string ObterMeuIP()
         {
-            IPHostEntry host;
-            host = Dns.GetHostEntry(Dns.GetHostName());
+            IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
             foreach (IPAddress ip in host.AddressList)
             {
                 if (ip.AddressFamily == AddressFamily.InterNetwork)

@@ -112,7 +112,7 @@ namespace Filmagem.Model.BLL.Utils
         {
             int total = sucesso + erro;
             // This is the percentage of minutes found: 45 of 60 gives 75. No minute asked gives 0.
-            return total == 0 ? 0 : (float)sucesso / (float)total * 100;
+            return total == 0 ? 0 : (float)sucesso / total * 100;
         }
     }
 }
