@@ -33,7 +33,7 @@ namespace Filmagem.Model.BLL
 					await new GravacaoBLL(gravacao).Iniciar();
 				});
 				// Cameras are started from the highest index down, one second apart.
-				Thread.Sleep(1000);
+				Thread.Sleep(FilmagemConst.Segundo);
 			}
 		}
 	}

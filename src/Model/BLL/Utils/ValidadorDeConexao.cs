@@ -14,7 +14,7 @@ namespace Filmagem.Model.BLL.Utils
         private readonly Ping PingSender = new Ping();
         private readonly PingOptions Options = new PingOptions();
         private readonly byte[] Buffer = Encoding.ASCII.GetBytes(".");
-        private readonly int Timeout = 1000;
+        private readonly int Timeout = FilmagemConst.Segundo;
 
         public void TestarCamera(string cameraIP)
         {
