@@ -71,11 +71,11 @@ namespace Filmagem.Model.BLL.Utils
 
         void VerificarEspacoEmDisco(double livre, double total)
         {
-            // This is the percentage used, e.g. 50 free of 500 gives 90 and triggers the alert.
+            // For example, 50 free of 500 gives 90 and triggers the alert.
             // When total is 0, 0/0 is NaN and Convert.ToInt32 throws OverflowException.
-            var percentualLivre = Convert.ToInt32((100 - ((livre / total) * 100)));
-            if (percentualLivre >= 90)
-                TrayIconBLL.Notificar("Alerta! Você já ocupou " + percentualLivre + "% do seu HD, por favor libere mais espaço.");
+            var percentualOcupado = Convert.ToInt32((100 - ((livre / total) * 100)));
+            if (percentualOcupado >= 90)
+                TrayIconBLL.Notificar("Alerta! Você já ocupou " + percentualOcupado + "% do seu HD, por favor libere mais espaço.");
         }
 
         public void RegistrarErro(string resultado)
